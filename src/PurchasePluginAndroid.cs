@@ -80,6 +80,13 @@ public class PurchasePluginAndroid : PurchasePlugin
 
 	private string GetProductIdFromAndroidProductKey(string androidProductKey)
 	{
+		foreach (KeyValuePair<string, object> item in AppConfig.Get<Config>("Store.StoreItems", new Config(null)))
+		{
+			if (AppConfig.Get<string>(string.Format("Store.StoreItems.{0}.Platform.Android.ProductKey", item.Key), null) == androidProductKey)
+			{
+				return item.Key;
+			}
+		}
 		return null;
 	}
 

@@ -1,0 +1,5 @@
+public class AppFlow : Cydalor.Core.CoreBehaviour {
+
+	protected virtual void Update() {
+	}
+}

@@ -1,0 +1,6 @@
+public static class BuildVersion {
+
+	public static string BuildId() {
+		return "1.0.0";
+	}
+}

@@ -1,0 +1,2 @@
+public class LoadingMenu : Cydalor.Core.UI.Menu {
+}
