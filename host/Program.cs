@@ -10,14 +10,18 @@ using Cydalor.Core.UI;
 public static class Program {
 
 	public static void Main(string[] args) {
-		Application.persistentDataPath = args.Length > 0 ? args[0] : "save";
-		UnityEngine.SceneManagement.SceneManager.sceneLoader = Scenes.Build;
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Loading");
+		Start(args.Length > 0 ? args[0] : "save");
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit") {
 			Command(line);
 		}
 		PlayerPrefs.Save();
+	}
+
+	public static void Start(string persistentDataPath) {
+		Application.persistentDataPath = persistentDataPath;
+		UnityEngine.SceneManagement.SceneManager.sceneLoader = Scenes.Build;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Loading");
 	}
 
 	public static void Command(string line) {
