@@ -110,6 +110,8 @@ public class JobTests : GameTest {
 
 		Hit(0.22f);
 		Assert.Equal(3, Score.Current);
+		Assert.Equal(24, cave.transform.position.x, 3);
+		Assert.True(cave.GetOilLevel() > 0);
 		Assert.Equal(1, Count("[GameUI] Perfect!"));
 		Assert.Equal("3", Saved("HighScoreAllTime"));
 		Assert.Equal("3", Saved("HighScoreToday"));
@@ -145,7 +147,7 @@ public class JobTests : GameTest {
 	public void LevelUpAtGameEndGrantsRewardsAndTheRewardAdOneMoreLevel() {
 		playerConfig["TutorialViewed"] = "True";
 		playerConfig["NumGamesPlayed"] = "3";
-		prefs["PlayerOilAmount"] = "95";
+		prefs["PlayerOilAmount"] = "99.8";
 		Boot();
 		PlayerLevelService levels = Service<PlayerLevelService>();
 		Run("click PlayScreenMenu.OnPlayPressed", "wait 0.5");
@@ -162,6 +164,7 @@ public class JobTests : GameTest {
 		Assert.Contains("[UnityAds] Showing rewardedVideo", Out);
 		Assert.Equal(2, levels.GetCurrentLevel());
 		Assert.Contains("[Reward] Level 2: ", Out);
+		Assert.InRange(levels.GetCurrentOilAmount(), 100, 1000);
 
 		Run("click RewardMenu.OnClosePressed", "wait 2");
 		Assert.True(Visible<GameOverMenu>());

@@ -104,7 +104,11 @@ namespace Cydalor.Core.Ads {
 			foreach (AdProvider provider in providers) {
 				if (initialized.Contains(provider) && provider.IsAvailable() && provider.IsPreloaded(adType)) {
 					Debug.Log("[Ads] Showing " + adType + " from " + providerNames[provider]);
-					Request request = new Request { failed = onFailed };
+					Request request = new Request();
+					request.failed = () => {
+						Debug.Log("[Ads] " + adType + " unavailable");
+						onFailed();
+					};
 					request.closed = (rewarded, rewardParams) => {
 						Debug.Log("[Ads] " + adType + " closed");
 						onClosed(rewarded, rewardParams);
