@@ -52,19 +52,14 @@ namespace Cydalor.Core.Ads {
 		/// Done once every provider has reported and at least one succeeded.
 		/// </summary>
 		public void Init(Action onDone, Action onFailed) {
-			int pending = providers.Count;
+			Action<bool> reported = InitReports.Count(providers.Count, onDone, onFailed);
 			Action<AdProvider, bool> report = (provider, success) => {
 				Debug.Log("[Ads] " + providerNames[provider] + (success ? " initialized" : " failed to initialize"));
 				if (success) {
 					initialized.Add(provider);
 				}
-				if (--pending == 0) {
-					if (initialized.Count > 0) onDone(); else onFailed();
-				}
+				reported(success);
 			};
-			if (pending == 0) {
-				onFailed();
-			}
 			foreach (AdProvider provider in providers.ToArray()) {
 				provider.initCompleteDelegate = (p) => report(p, true);
 				provider.initFailedDelegate = (p) => report(p, false);

@@ -29,19 +29,14 @@ namespace Cydalor.Core.Analytics {
 		/// Done once every provider has reported and at least one succeeded.
 		/// </summary>
 		public void InitProviders(Action onDone, Action onFailed) {
-			int pending = providers.Count;
+			Action<bool> reported = InitReports.Count(providers.Count, onDone, onFailed);
 			Action<AnalyticsProvider, bool> report = (provider, success) => {
 				Debug.Log("[Analytics] " + provider.GetType().Name + (success ? " initialized" : " failed to initialize"));
 				if (success) {
 					initialized.Add(provider);
 				}
-				if (--pending == 0) {
-					if (initialized.Count > 0) onDone(); else onFailed();
-				}
+				reported(success);
 			};
-			if (pending == 0) {
-				onFailed();
-			}
 			foreach (AnalyticsProvider provider in providers.ToArray()) {
 				provider.initSucceededCallback = (p) => report(p, true);
 				provider.initFailedCallback = (p) => report(p, false);

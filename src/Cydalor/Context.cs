@@ -44,6 +44,26 @@ namespace Cydalor.Core {
 	}
 
 	/// <summary>
+	/// Counts the providers' init reports: done once all have reported and at least one succeeded.
+	/// </summary>
+	internal static class InitReports {
+
+		public static Action<bool> Count(int providers, Action onDone, Action onFailed) {
+			int pending = providers;
+			bool anySucceeded = false;
+			if (pending == 0) {
+				onFailed();
+			}
+			return (success) => {
+				anySucceeded |= success;
+				if (--pending == 0) {
+					if (anySucceeded) onDone(); else onFailed();
+				}
+			};
+		}
+	}
+
+	/// <summary>
 	/// Registers itself in the context on Awake.
 	/// </summary>
 	public class Service<T> : CoreBehaviour where T : Service<T> {
