@@ -43,7 +43,7 @@ public class ChartboostAdProvider :  AdProvider
 
 	public override bool IsPreloaded(string adType)
 	{
-		return ChartboostAndroid.hasCachedInterstitial("Default");
+		return ChartboostAndroid.hasCachedInterstitial(adType.Equals("Boot") ? "Startup" : "Default");
 	}
 
 	public override void HandleAdPreloadRequest(string preloadRequestToken, string adType, Dictionary<string, object> adRequestParams)
@@ -116,13 +116,14 @@ public class ChartboostAdProvider :  AdProvider
 	
 	void DidFinishInterstitialEvent( string location, string reason )
 	{
-		// Only "dismiss" and "close" report the ad as closed; any other reason leaves the request
+		// "dismiss", "close" and "click" report the ad as closed; any other reason leaves the request
 		// token pending.
 		if (reason == "dismiss") {
 			DidDismissInterstitial (location);
 		} else if (reason == "close") {
 			DidCloseInterstitial (location);
 		} else if (reason == "click") {
+			DidDismissInterstitial (location);
 		}
 	}
 	

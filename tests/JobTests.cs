@@ -243,6 +243,13 @@ public class JobTests : GameTest {
 		Assert.Null(rewarded);
 		Run("wait 0.1");
 		Assert.False(rewarded);
+
+		// The interstitial is used up; a preloaded boot ad still shows, and a click on it closes it.
+		AdManager.Main.PreloadAd("Boot");
+		rewarded = null;
+		AdManager.Main.ShowAd("Boot", null, (r, p) => rewarded = r, () => {});
+		Prime31.ChartboostAndroidManager.didFinishInterstitialEvent("Startup", "click");
+		Assert.False(rewarded);
 	}
 
 	[Fact]
