@@ -54,7 +54,6 @@ public class PurchasePluginAndroid : PurchasePlugin
 			_billingSupported = false;
 			// Refresh is still reported as finished. CanPurchase then returns false.
 			purchaseDataRefreshedDelegate();
-			return;
 		};
 		// Runs after the subscriptions so the supported or not-supported event has a handler.
 		GoogleIAB.init(publicKey);
@@ -67,12 +66,12 @@ public class PurchasePluginAndroid : PurchasePlugin
 
 	public override void RestorePurchases()
 	{
-		foreach (GooglePurchase current in mPreviousPurchases)
+		foreach (GooglePurchase purchase in mPreviousPurchases)
 		{
-			string productIdFromAndroidProductKey = GetProductIdFromAndroidProductKey(current.productId);
-			if (productIdFromAndroidProductKey != null)
+			string productId = GetProductIdFromAndroidProductKey(purchase.productId);
+			if (productId != null)
 			{
-				purchaseCompletedDelegate(productIdFromAndroidProductKey);
+				purchaseCompletedDelegate(productId);
 			}
 		}
 		purchaseRestoredDelegate();
@@ -93,35 +92,35 @@ public class PurchasePluginAndroid : PurchasePlugin
 	public override void PerformPurchase(string purchaseID)
 	{
 		// With no Android key configured, the purchase fails without contacting the store.
-		string text = AppConfig.Get<string>(string.Format("Store.StoreItems.{0}.Platform.Android.ProductKey", purchaseID), null);
-		string text2 = AppConfig.Get<string>("Store.GenericPurchaseErrorMessage", "Sorry, we could not complete your\npurchase at this time.");
-		if (text == null)
+		string androidProductKey = AppConfig.Get<string>(string.Format("Store.StoreItems.{0}.Platform.Android.ProductKey", purchaseID), null);
+		string errorMessage = AppConfig.Get<string>("Store.GenericPurchaseErrorMessage", "Sorry, we could not complete your\npurchase at this time.");
+		if (androidProductKey == null)
 		{
-			purchaseFailedDelegate(purchaseID, text2);
+			purchaseFailedDelegate(purchaseID, errorMessage);
 			return;
 		}
 		// Only one purchase is tracked. Starting another before a result overwrites this ID.
-		this.purchasingProductID = purchaseID;
-		GoogleIAB.purchaseProduct(text);
+		purchasingProductID = purchaseID;
+		GoogleIAB.purchaseProduct(androidProductKey);
 	}
 
 	public override PurchaseItem GetProduct(string purchaseID)
 	{
-		string text = AppConfig.Get<string>(string.Format("Store.StoreItems.{0}.Platform.Android.ProductKey", purchaseID), null);
-		if (text == null)
+		string androidProductKey = AppConfig.Get<string>(string.Format("Store.StoreItems.{0}.Platform.Android.ProductKey", purchaseID), null);
+		if (androidProductKey == null)
 		{
 			Logger.Log(string.Format("Android product key not configured for purchaseID '{0}'", purchaseID));
 			return null;
 		}
 		GoogleSkuInfo googleSkuInfo = null;
-		if (mProductListings != null && mProductListings.ContainsKey(text))
+		if (mProductListings != null && mProductListings.ContainsKey(androidProductKey))
 		{
-			googleSkuInfo = mProductListings[text];
+			googleSkuInfo = mProductListings[androidProductKey];
 		}
 		// Null until an inventory query has loaded a listing for this key.
 		if (googleSkuInfo == null)
 		{
-			Logger.Log(string.Format("Product listing not loaded for Android product key '{0}'", text));
+			Logger.Log(string.Format("Product listing not loaded for Android product key '{0}'", androidProductKey));
 			return null;
 		}
 		return new PurchaseItem(purchaseID)
@@ -142,19 +141,19 @@ public class PurchasePluginAndroid : PurchasePlugin
 			errorRefreshingPurchaseDataDelegate(errorStr);
 			return;
 		}
-		foreach (GooglePurchase current in purchases)
+		foreach (GooglePurchase purchase in purchases)
 		{
-			Debug.Log("OWNED ITEM: " + current.productId);
+			Debug.Log("OWNED ITEM: " + purchase.productId);
 		}
 		mPreviousPurchases = purchases;
 		// Listings are replaced, not merged. Add throws if skus repeats a productId.
 		mProductListings.Clear();
-		foreach (GoogleSkuInfo current2 in skus)
+		foreach (GoogleSkuInfo sku in skus)
 		{
-			mProductListings.Add(current2.productId, current2);
+			mProductListings.Add(sku.productId, sku);
 		}
-		string arg = string.Join(",", skus.Select(x => x.productId).ToArray());
-		Logger.Log("Android products refreshed. Got " + skus.Count + "items. {" + arg + "} and " + purchases.Count + " Purchases");
+		string productIds = string.Join(",", skus.Select(x => x.productId).ToArray());
+		Logger.Log("Android products refreshed. Got " + skus.Count + "items. {" + productIds + "} and " + purchases.Count + " Purchases");
 		initialized = true;
 		purchaseDataRefreshedDelegate();
 	}
@@ -170,9 +169,8 @@ public class PurchasePluginAndroid : PurchasePlugin
 		// which reports at once.
 		_actionQueue.QueueAction(delegate
 		{
-			string str = "Error refreshing store products: " + err;
-			errorRefreshingPurchaseDataDelegate(str);
-			return;
+			string errorStr = "Error refreshing store products: " + err;
+			errorRefreshingPurchaseDataDelegate(errorStr);
 		});
 	}
 
@@ -184,7 +182,6 @@ public class PurchasePluginAndroid : PurchasePlugin
 			// Reports the shop purchase ID saved by PerformPurchase, not the store key in
 			// purchase.productId. It is not cleared here.
 			purchaseCompletedDelegate(purchasingProductID);
-			return;
 		});
 	}
 
@@ -197,11 +194,10 @@ public class PurchasePluginAndroid : PurchasePlugin
 			// event from reporting it again.
 			if (purchasingProductID != null)
 			{
-				string item = AppConfig.Get<string>("Store.GenericPurchaseErrorMessage", "Sorry, we could not complete your\npurchase at this time.");
-				purchaseFailedDelegate(purchasingProductID, item);
+				string errorMessage = AppConfig.Get<string>("Store.GenericPurchaseErrorMessage", "Sorry, we could not complete your\npurchase at this time.");
+				purchaseFailedDelegate(purchasingProductID, errorMessage);
 				purchasingProductID = null;
 			}
-			return;
 		});
 	}
 
